@@ -77,5 +77,6 @@ public class CenterPos : MonoBehaviour
 public enum KinfeState
 {
     defense,
-    attack
+    attack,
+    normal
 }

@@ -232,7 +232,7 @@ public class InGame : MonoBehaviour
             {
                 for (int j = leaders.Length - 1; j > 0; j--)
                 {
-                    if (leaders[j].center.KinfeNum > leaders[i].center.KinfeNum)
+                    if (leaders[j].center.KinfeNum > leaders[j - 1].center.KinfeNum)
                     {
                         Leader t = leaders[j];
                         leaders[j] = leaders[j - 1];

@@ -530,15 +530,15 @@ public class KinfeControl : MonoBehaviour {
          this.transform.Rotate(new Vector3(0, 0, -30));
          float x = 0;
          float y = 0;
-        // A random scatter is drawn on the first frame only, but x and y are local. From the
-        // second frame on the velocity is (0,0).
+        // A random scatter is drawn and set on the first frame only, so it lasts until the blade
+        // settles.
         if (h == 0) {
             
             x = Random.Range(-4, 4);
             y = Random.Range(-4,4);
+            rigidbody.velocity = new Vector2(x, y);
         }
         h++;
-        rigidbody.velocity = new Vector2(x, y);
 		// After about 0.3 s the dead blade is turned into a frozen, pickable ground item.
 		if (h * Time.deltaTime > 0.3f)
 		{

@@ -117,3 +117,8 @@ public class ObstacleControl : MonoBehaviour {
     }
 
 }
+public enum ObstacleState
+{
+    Normal,
+    Move
+}

@@ -40,6 +40,12 @@ public class PlayerControl : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
+        // A dead player runs IsDie, which disables this component, as Leader.Update does.
+        if (IsDead)
+        {
+            IsDie();
+            return;
+        }
         //动画状态机控制
         AinJudge();
 
@@ -154,7 +160,7 @@ public class PlayerControl : MonoBehaviour
             }
 
             //让角色移动到鼠标点跟角色间的差值，就不会看到玩家直接被移动到鼠标点中，看起来更顺畅
-            this.transform.position = Vector3.MoveTowards(this.transform.position, m_MouseWorldPos + MouseDisance, speed * Time.deltaTime);
+            this.transform.position = Vector3.MoveTowards(this.transform.position, m_MouseWorldPos + MouseDisance, (isSpeedUp ? speed * 2 : speed) * Time.deltaTime);
             m_MouseWorldPos.z = 1;
         }
 
@@ -223,7 +229,7 @@ public class PlayerControl : MonoBehaviour
             }
             m_MouseWorldPos.z = 1;
             //角色移动
-            this.transform.position = Vector3.MoveTowards(this.transform.position, m_MouseWorldPos + MouseDisance, speed * Time.deltaTime);
+            this.transform.position = Vector3.MoveTowards(this.transform.position, m_MouseWorldPos + MouseDisance, (isSpeedUp ? speed * 2 : speed) * Time.deltaTime);
         }
 
         //当鼠标松开时角色停止移动
@@ -290,12 +296,12 @@ public class PlayerControl : MonoBehaviour
     /// <param name="other"></param>
     private void OnTriggerEnter2D(Collider2D other)
     {
-        // Only loose knives in state kinfe are picked up; a knife with the name but another state
+        // Only loose knives in state normal are picked up; a knife with the name but another state
         // is ignored.
         if (other.transform.name.Contains("Kinfe"))
         {
             KinfeControl kinfe = other.GetComponent<KinfeControl>();
-            if (kinfe != null && kinfe.state == KinfeState.kinfe)
+            if (kinfe != null && kinfe.state == KinfeState.normal)
             {
                 kinfe.IsRig = false;
                 KinfeControl.IsSettingPos = true;

@@ -88,8 +88,8 @@ public class SignInPanel : MonoBehaviour
                 SignInControl(i);
 
                 break;
-            // Day seven saves nothing, so its click has no effect on progress.
             case 7:
+                SignInControl(i);
                 break;
             default:
                 break;

@@ -60,8 +60,7 @@ namespace SdkTools
     
         public void TrackEvent(string eventId, string label = "", string value = "")
         {
-            // The label is not passed here; only eventId and value reach Reporter.
-            Reporter.SendEvent(Category, eventId, String.Empty, value, string.Empty, string.Empty);
+            Reporter.SendEvent(Category, eventId, label, value, string.Empty, string.Empty);
             TrackFaceBookEvent(eventId, label, value);
             Log("track-->" + eventId);
         }
