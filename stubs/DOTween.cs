@@ -7,11 +7,7 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
 
-    public class Tween
-    {
-    }
-
-    public class Tweener : Tween
+    public class Tweener
     {
         internal static readonly List<Tweener> running = new List<Tweener>();
         Transform target;

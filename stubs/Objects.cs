@@ -90,7 +90,7 @@ namespace UnityEngine
             components.Add(c);
         }
 
-        public Component AddComponent(Type type)
+        internal Component AddComponent(Type type)
         {
             Component c = (Component)Activator.CreateInstance(type, true);
             Attach(c);

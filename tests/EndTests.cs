@@ -8,18 +8,6 @@ using Xunit;
 /// <summary>The clock, victory, the result panel's rank and awards, and the way back to the menu.</summary>
 public class EndTests : HostFixture
 {
-    void Arena(Dictionary<string, string> prefs = null)
-    {
-        prefs = prefs ?? new Dictionary<string, string>();
-        prefs["Game"] = "1";
-        prefs["Music"] = "1";
-        StartMatch(prefs);
-        for (int i = 0; i < Rivals.Count; i++)
-        {
-            Hold(Rivals[i], new Vector3(-14 + 4 * i, 5.25f, 0), KinfeState.defense);
-        }
-    }
-
     void RunUntilClock(string text)
     {
         for (int i = 0; i < 9000 && Text("Time") != text; i++)
@@ -87,18 +75,6 @@ public class EndTests : HostFixture
         Assert.Same(sounds, UnityEngine.Object.FindObjectsOfType<SoundController>().Single());
         Assert.Equal("10/", Text("Current"));
         Assert.Equal("Fighter", Text("LevelName"));
-    }
-
-    static void Knives(CenterPos center, int count)
-    {
-        for (int i = center.transform.childCount; i < count; i++)
-        {
-            UnityEngine.Object.Instantiate(MyScriptsSaveData.GetManagerVars().LeaderKinfe, center.transform).layer = center.gameObject.layer;
-        }
-        for (int i = count; i < center.transform.childCount; i++)
-        {
-            UnityEngine.Object.Destroy(center.transform.GetChild(i).gameObject);
-        }
     }
 
     void EndWith(int playerKnives, int kills, string current = "0")

@@ -10,16 +10,6 @@ public class FightTests : HostFixture
 {
     static List<KinfeControl> Loose => UnityEngine.Object.FindObjectsOfType<KinfeControl>().Where(k => k.transform.parent == null).ToList();
 
-    /// <summary>A match whose rivals stand still out of the way; each case brings in the ones it needs.</summary>
-    void Arena(string level = "0")
-    {
-        StartMatch(new Dictionary<string, string> { ["Game"] = "1", ["Music"] = "1", ["Level"] = level });
-        for (int i = 0; i < Rivals.Count; i++)
-        {
-            Hold(Rivals[i], new Vector3(-14 + 4 * i, 5.25f, 0), KinfeState.defense);
-        }
-    }
-
     static Transform LooseKnifeAt(Vector3 position)
     {
         Transform knife = Children(Find("KinfeNodes").transform).First(k => !k.gameObject.activeSelf);
@@ -165,7 +155,7 @@ public class FightTests : HostFixture
     [Fact]
     public void ARivalRingTouchingAPlayerWithFewerThanSixKnivesDefeatsThePlayer()
     {
-        Arena("1");
+        Arena(new Dictionary<string, string> { ["Level"] = "1" });
         UnityEngine.Object.Destroy(Player.center.transform.GetChild(0).gameObject);
         Run("frames 1");
         Leader rival = Hold(Rivals[2], new Vector3(1.4f, 0, 0), KinfeState.attack);
@@ -203,7 +193,7 @@ public class FightTests : HostFixture
         Run("frames 1");
         Assert.Contains(walled.searchPos, nodes);
 
-        Arena("1");
+        Arena(new Dictionary<string, string> { ["Level"] = "1" });
         Leader hunter = Rivals.First(r => r.center.transform.childCount > 6);
         hunter.enabled = true;
         hunter.transform.position = new Vector3(4, 0, 0);
@@ -211,12 +201,9 @@ public class FightTests : HostFixture
         Run("frames 1");
         Assert.True(Vector3.Distance(hunter.searchPos, Player.transform.position) < 2);
 
-        Arena("1");
+        Arena(new Dictionary<string, string> { ["Level"] = "1" });
         Leader defender = Rivals[2];
-        for (int i = 0; i < 12; i++)
-        {
-            UnityEngine.Object.Instantiate(MyScriptsSaveData.GetManagerVars().LeaderKinfe, Player.center.transform).layer = Player.gameObject.layer;
-        }
+        Knives(Player.center, 18);
         Run("down 640 360", "frames 1");
         defender.enabled = true;
         defender.transform.position = new Vector3(4.5f, 0, 0);

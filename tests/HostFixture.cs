@@ -67,6 +67,32 @@ public abstract class HostFixture : IDisposable
     protected static List<Leader> Rivals => GameManager.instance.leaders.Select(l => l.GetComponent<Leader>()).ToList();
     protected static string Text(string name) => Find(name).GetComponent<UnityEngine.UI.Text>().text;
 
+    /// <summary>Gives a ring count knives, as the menu builds the player's.</summary>
+    protected static void Knives(CenterPos center, int count)
+    {
+        for (int i = center.transform.childCount; i < count; i++)
+        {
+            UnityEngine.Object.Instantiate(MyScriptsSaveData.GetManagerVars().LeaderKinfe, center.transform).layer = center.gameObject.layer;
+        }
+        for (int i = count; i < center.transform.childCount; i++)
+        {
+            UnityEngine.Object.Destroy(center.transform.GetChild(i).gameObject);
+        }
+    }
+
+    /// <summary>A match whose rivals stand still out of the way, sound on; each case brings in the rivals it needs.</summary>
+    protected void Arena(Dictionary<string, string> prefs = null)
+    {
+        prefs = prefs ?? new Dictionary<string, string>();
+        prefs["Game"] = "1";
+        prefs["Music"] = "1";
+        StartMatch(prefs);
+        for (int i = 0; i < Rivals.Count; i++)
+        {
+            Hold(Rivals[i], new Vector3(-14 + 4 * i, 5.25f, 0), KinfeState.defense);
+        }
+    }
+
     /// <summary>Keeps a rival still where it is put: its own play is not part of the case.</summary>
     protected static Leader Hold(Leader rival, Vector3 position, KinfeState state)
     {

@@ -118,11 +118,7 @@ public class MatchTests : HostFixture
         Run("down 640 360", "frames 2");
         Assert.All(knives.Select((k, i) => Turn(k.localRotation.zAngle - (-180 + 60 * i))), d => Assert.Equal(0, d, 1));
 
-        MyScriptsSaveData data = MyScriptsSaveData.GetManagerVars();
-        for (int i = 0; i < 54; i++)
-        {
-            UnityEngine.Object.Instantiate(data.LeaderKinfe, center).layer = center.gameObject.layer;
-        }
+        Knives(Player.center, 60);
         Run("frames 20");
         Assert.All(Children(center), k => Assert.Equal(3.2f, new Vector2(k.localPosition.x, k.localPosition.y).magnitude, 3));
     }

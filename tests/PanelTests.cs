@@ -10,15 +10,6 @@ using Xunit;
 /// <summary>The match panel's ranking, radar and boost; sounds, analytics, the ads screen, the spinner.</summary>
 public class PanelTests : HostFixture
 {
-    void Arena()
-    {
-        StartMatch(new Dictionary<string, string> { ["Game"] = "1", ["Music"] = "1" });
-        for (int i = 0; i < Rivals.Count; i++)
-        {
-            Hold(Rivals[i], new Vector3(-14 + 4 * i, 5.25f, 0), KinfeState.defense);
-        }
-    }
-
     [Fact]
     public void RankingRowsShowNamesAndCountsInOrder()
     {
@@ -26,10 +17,7 @@ public class PanelTests : HostFixture
         Transform ranking = Find("Ranking").transform;
         Assert.Equal("Player", ranking.GetChild(0).GetChild(2).GetComponent<Text>().text);
         Assert.Equal(Rivals[2].center.Name, ranking.GetChild(3).GetChild(2).GetComponent<Text>().text);
-        for (int i = 0; i < 10; i++)
-        {
-            UnityEngine.Object.Instantiate(MyScriptsSaveData.GetManagerVars().LeaderKinfe, Rivals[2].center.transform).layer = Rivals[2].gameObject.layer;
-        }
+        Knives(Rivals[2].center, 12);
         Run("frames 5");
         Assert.Equal(Rivals[2].center.transform.childCount.ToString(), ranking.GetChild(3).GetChild(0).GetComponent<Text>().text);
         List<Text> rows = (List<Text>)typeof(RankingList).GetField("NumTextList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ranking.GetComponent<RankingList>());
