@@ -25,7 +25,7 @@ namespace UnityEngine
         public override int GetHashCode() => x.GetHashCode() ^ y.GetHashCode();
         public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
         public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
-        public static float Dot(Vector2 a, Vector2 b) => a.x * b.x + a.y * b.y;
+        internal static float Dot(Vector2 a, Vector2 b) => a.x * b.x + a.y * b.y;
         public static Vector2 Reflect(Vector2 dir, Vector2 normal) => dir - normal * (2 * Dot(dir, normal));
         public static Vector2 MoveTowards(Vector2 current, Vector2 target, float maxDelta)
         {
@@ -68,7 +68,7 @@ namespace UnityEngine
     {
         public float x, y, z, w;
         public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
-        public static Quaternion identity => new Quaternion(0, 0, 0, 1);
+        internal static Quaternion identity => new Quaternion(0, 0, 0, 1);
 
         /// <summary>Rotation about z, x, then y in degrees, as Unity composes them.</summary>
         public static Quaternion Euler(float ex, float ey, float ez)
@@ -95,7 +95,7 @@ namespace UnityEngine
             float m = (float)Math.Sqrt(q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w);
             return new Quaternion(q.x / m, q.y / m, q.z / m, q.w / m);
         }
-        public static Quaternion Inverse(Quaternion q) => new Quaternion(-q.x, -q.y, -q.z, q.w);
+        internal static Quaternion Inverse(Quaternion q) => new Quaternion(-q.x, -q.y, -q.z, q.w);
         public static Quaternion operator *(Quaternion a, Quaternion b)
         {
             return new Quaternion(
@@ -110,14 +110,14 @@ namespace UnityEngine
             return new Vector3(r.x, r.y, r.z);
         }
         /// <summary>The angle about z in degrees, for the 2D shapes and the screen.</summary>
-        public float zAngle => (float)(2 * Math.Atan2(z, w) * 180 / Math.PI);
+        internal float zAngle => (float)(2 * Math.Atan2(z, w) * 180 / Math.PI);
     }
 
     public struct Color
     {
         public float r, g, b, a;
         public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
-        public static Color white => new Color(1, 1, 1, 1);
+        internal static Color white => new Color(1, 1, 1, 1);
     }
 
     public static class Mathf

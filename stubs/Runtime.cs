@@ -135,7 +135,7 @@ namespace UnityEngine
     {
         public RuntimeAnimatorController runtimeAnimatorController;
         /// <summary>The last trigger set.</summary>
-        public string trigger;
+        internal string trigger;
         public void SetTrigger(string name) => trigger = name;
     }
 

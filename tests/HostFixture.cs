@@ -65,6 +65,13 @@ public abstract class HostFixture : IDisposable
     protected static IEnumerable<Transform> Children(Transform t) => Enumerable.Range(0, t.childCount).Select(t.GetChild).ToList();
     protected static PlayerControl Player => UnityEngine.Object.FindObjectOfType<PlayerControl>();
     protected static List<Leader> Rivals => GameManager.instance.leaders.Select(l => l.GetComponent<Leader>()).ToList();
+    /// <summary>The way a transform's x axis points, in degrees.</summary>
+    protected static float Facing(Transform t)
+    {
+        Vector3 d = t.TransformDirection(Vector2.right);
+        return Mathf.Atan2(d.y, d.x) * Mathf.Rad2Deg;
+    }
+    protected static float Turn(float degrees) => ((degrees % 360) + 540) % 360 - 180;
     protected static string Text(string name) => Find(name).GetComponent<UnityEngine.UI.Text>().text;
 
     /// <summary>Gives a ring count knives, as the menu builds the player's.</summary>

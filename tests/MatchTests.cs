@@ -97,26 +97,25 @@ public class MatchTests : HostFixture
     }
 
     static float Angle(Vector3 v) => Mathf.Atan2(v.y, v.x) * Mathf.Rad2Deg;
-    static float Turn(float degrees) => ((degrees % 360) + 540) % 360 - 180;
 
     [Fact]
     public void KnivesSpinEvenlyOnARingThatGrowsWithTheCount()
     {
         StartMatch();
         Transform center = Player.center.transform;
-        Quaternion before = center.rotation;
+        float before = Facing(center);
         Run("frames 1");
-        Assert.Equal(-(3 + 6 * 0.03f), Turn(center.rotation.zAngle - before.zAngle), 2);
+        Assert.Equal(-(3 + 6 * 0.03f), Turn(Facing(center) - before), 2);
         List<Transform> knives = Children(center).ToList();
         for (int i = 0; i < knives.Count; i++)
         {
             Vector3 local = knives[i].localPosition;
             Assert.Equal(1.24f, new Vector2(local.x, local.y).magnitude, 3);
             Assert.Equal(0, Turn(Angle(local) - i * 60 * 3.14f / 180 * Mathf.Rad2Deg), 1);
-            Assert.Equal(0, Turn(knives[i].localRotation.zAngle - (-90 + 60 * i)), 1);
+            Assert.Equal(0, Turn(Facing(knives[i]) - Facing(center) - (-90 + 60 * i)), 1);
         }
         Run("down 640 360", "frames 2");
-        Assert.All(knives.Select((k, i) => Turn(k.localRotation.zAngle - (-180 + 60 * i))), d => Assert.Equal(0, d, 1));
+        Assert.All(knives.Select((k, i) => Turn(Facing(k) - Facing(center) - (-180 + 60 * i))), d => Assert.Equal(0, d, 1));
 
         Knives(Player.center, 60);
         Run("frames 20");

@@ -41,7 +41,7 @@ public class PanelTests : HostFixture
             Vector3 toArrow = arrow.position - new Vector3(640, 360, 0);
             Assert.True(Math.Abs(Math.Abs(toArrow.x) - 640) < 0.01 || Math.Abs(Math.Abs(toArrow.y) - 360) < 0.01);
             Assert.Equal(0, toRival.x * toArrow.y - toRival.y * toArrow.x, 0);
-            Assert.Equal(Mathf.Atan2(toRival.y, toRival.x) * Mathf.Rad2Deg, arrow.rotation.zAngle, 1);
+            Assert.Equal(Mathf.Atan2(toRival.y, toRival.x) * Mathf.Rad2Deg, Facing(arrow), 1);
         }
         Leader dead = Rivals[0];
         dead.enabled = true;
@@ -135,8 +135,8 @@ public class PanelTests : HostFixture
     {
         Start();
         Transform spinner = Find("Spinner").transform;
-        float before = spinner.rotation.zAngle;
+        float before = Facing(spinner);
         Run("frames 3");
-        Assert.Equal(-15, ((spinner.rotation.zAngle - before) % 360 + 540) % 360 - 180, 2);
+        Assert.Equal(-15, Turn(Facing(spinner) - before), 2);
     }
 }
