@@ -437,6 +437,10 @@ public class GameHost
         {
             Console.WriteLine($"text {t.name}: {t.text}");
         }
+        foreach (InputField f in UnityEngine.Object.FindObjectsOfType<InputField>())
+        {
+            Console.WriteLine($"input {f.name}: {f.text}");
+        }
         foreach (Image i in UnityEngine.Object.FindObjectsOfType<Image>().Where(i => i.sprite != null))
         {
             Console.WriteLine($"image {i.name}: {i.sprite.name}");
