@@ -100,7 +100,6 @@ namespace UnityEngine
             }
             return c;
         }
-        public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
         public T GetComponent<T>() => components.Where(c => !c.destroyed).OfType<T>().FirstOrDefault();
 
