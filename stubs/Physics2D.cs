@@ -132,7 +132,7 @@ namespace UnityEngine
             {
                 (a, b) = (b, a);
             }
-            if (!a.box)
+            if (!a.box || b.box)
             {
                 return (b.Closest(a.center) - a.center).magnitude <= a.radius;
             }

@@ -224,14 +224,21 @@ public class FightTests : HostFixture
         ObstacleControl mover = obstacles.First(o => o.state == ObstacleState.Move);
         Vector3 stillAt = still.transform.position;
         Vector3 from = mover.transform.position;
-        Run("frames 60");
+        Run("frames 300");
         Vector3 heading = mover.transform.position - from;
-        Assert.Equal(0.3f, heading.magnitude, 2);
+        Assert.Equal(1.5f, heading.magnitude, 2);
         Assert.Equal(stillAt, still.transform.position);
-        still.transform.position = mover.transform.position + heading.normalized * 1.05f;
-        from = mover.transform.position;
-        Run("frames 30");
-        Vector3 back = mover.transform.position - from;
-        Assert.True(back.x * heading.x + back.y * heading.y < 0);
+
+        // An obstacle, then a wall, put across its way 0.05 ahead of it turns it back.
+        foreach (Transform ahead in new[] { still.transform, Find("WallRight").transform })
+        {
+            ahead.rotation = Quaternion.FromToRotation(Vector2.right, heading);
+            ahead.position = mover.transform.position + heading.normalized * 1.05f;
+            from = mover.transform.position;
+            Run("frames 30");
+            Vector3 back = mover.transform.position - from;
+            Assert.True(back.x * heading.x + back.y * heading.y < 0);
+            heading = back;
+        }
     }
 }
