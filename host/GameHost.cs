@@ -292,7 +292,7 @@ public class GameHost
         Ui("Arrows", indicator.transform);
         inGame.Indicator = indicator;
 
-        RankingList ranking = Ui("Ranking", panel.transform, typeof(RankingList)).GetComponent<RankingList>();
+        RankingList ranking = Ui("Ranking", panel.transform, typeof(RowLayout), typeof(RankingList)).GetComponent<RankingList>();
         ranking.rankItem = rankItemPrb;
         ranking.icon = Art("RivalIcon");
         GameObject time = Ui("Time", panel.transform, typeof(Text), typeof(Timetime));
@@ -429,6 +429,12 @@ public class GameHost
             Leader leader = g.GetComponent<Leader>();
             Console.WriteLine($"rival {g.name} \"{leader.center.Name}\" {At(g.transform.position)} knives {leader.center.transform.childCount} tier {leader.levelNum} {(leader.IsDead || !g.activeSelf ? "dead" : "alive")}");
         }
+        RankingList ranking = UnityEngine.Object.FindObjectOfType<RankingList>();
+        if (ranking != null)
+        {
+            IEnumerable<Transform> rows = Enumerable.Range(0, ranking.transform.childCount).Select(ranking.transform.GetChild).OrderByDescending(r => r.localPosition.y);
+            Console.WriteLine("ranking: " + string.Join(", ", rows.Select(r => r.GetChild(2).GetComponent<Text>().text + " " + r.GetChild(0).GetComponent<Text>().text)));
+        }
         KinfeControl[] loose = UnityEngine.Object.FindObjectsOfType<KinfeControl>().Where(k => k.transform.parent == null || k.transform.parent.GetComponent<CenterPos>() == null).ToArray();
         Console.WriteLine($"loose knives {loose.Length}: " + string.Join(" ", loose.Select(k => At(k.transform.position))));
         ObstacleControl[] obstacles = UnityEngine.Object.FindObjectsOfType<ObstacleControl>();
@@ -450,5 +456,24 @@ public class GameHost
             Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "slider {0}: {1:0.00}", s.name, s.value));
         }
         Console.WriteLine("buttons: " + string.Join(" ", UnityEngine.Object.FindObjectsOfType<Button>().Where(b => b.enabled && b.interactable).Select(b => b.name)));
+    }
+}
+
+/// <summary>
+/// The Ranking panel's layout, as the scene has it: each row, once, when it is added, one row height
+/// below the last. Put before RankingList on the panel, it places them in the frame RankingList adds
+/// them, before that script's first Update; its own swaps then stand.
+/// </summary>
+public class RowLayout : MonoBehaviour
+{
+    const float RowHeight = 40;
+    int placed;
+
+    void Update()
+    {
+        for (; placed < transform.childCount; placed++)
+        {
+            ((RectTransform)transform.GetChild(placed)).anchoredPosition = new Vector2(0, -RowHeight * placed);
+        }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using SdkTools;
 using UnityEngine;
 using UnityEngine.UI;
@@ -14,16 +13,15 @@ public class PanelTests : HostFixture
     public void RankingRowsShowNamesAndCountsInOrder()
     {
         Arena();
-        Transform ranking = Find("Ranking").transform;
-        Assert.Equal("Player", ranking.GetChild(0).GetChild(2).GetComponent<Text>().text);
-        Assert.Equal(Rivals[2].center.Name, ranking.GetChild(3).GetChild(2).GetComponent<Text>().text);
         Knives(Rivals[2].center, 12);
         Run("frames 5");
-        Assert.Equal(Rivals[2].center.transform.childCount.ToString(), ranking.GetChild(3).GetChild(0).GetComponent<Text>().text);
-        List<Text> rows = (List<Text>)typeof(RankingList).GetField("NumTextList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ranking.GetComponent<RankingList>());
-        List<int> counts = rows.Select(t => int.Parse(t.text)).ToList();
-        Assert.Equal(counts.OrderByDescending(c => c), counts);
-        Assert.Same(ranking.GetChild(3).GetChild(0).GetComponent<Text>(), rows[0]);
+        List<Transform> rows = Children(Find("Ranking").transform).OrderByDescending(r => r.localPosition.y).ToList();
+        Assert.Equal(4, rows.Select(r => r.localPosition.y).Distinct().Count());
+        List<(string, int)> shown = rows.Select(r => (r.GetChild(2).GetComponent<Text>().text, int.Parse(r.GetChild(0).GetComponent<Text>().text))).ToList();
+        List<(string, int)> fighters = Rivals.Select(r => r.center).Append(Player.center).Select(c => (c.Name, c.transform.childCount)).ToList();
+        Assert.Equal(fighters.OrderByDescending(f => f.Item2).Select(f => f.Item2), shown.Select(r => r.Item2));
+        Assert.Equal(fighters.OrderBy(f => f.Item1), shown.OrderBy(r => r.Item1));
+        Assert.Equal((Rivals[2].center.Name, 12), shown[0]);
     }
 
     [Fact]
