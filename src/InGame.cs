@@ -287,7 +287,9 @@ public class InGame : MonoBehaviour
                 killImg.GetComponent<Image>().sprite = sprites[center.KillNum - 2];
             }
 
-            // Invoke delays use scaled time, so the popups stay up longer while time is paused.
+            // Invoke delays use scaled time, so the popups stay up longer while time is paused. A
+            // later kill restarts the 2 s.
+            CancelInvoke(nameof(InvokKillNum));
             Invoke(nameof(InvokKillNum), 2);
         }
     }
@@ -311,15 +313,19 @@ public class InGame : MonoBehaviour
     {
         if (!GameManager.instance.IsGameOver)
         {
+            // The start position is saved while the hint is hidden, so OnAniComplete can put it
+            // back for the next kill; a kill while it shows keeps the saved one.
+            if (!killHint.gameObject.activeSelf)
+            {
+                StartPos = killHint.transform.position;
+            }
             killHint.gameObject.SetActive(true);
-            // The start position is saved so OnAniComplete can put the hint back for the next
-            // kill.
-            StartPos = killHint.transform.position;
             killHintText1.text = KillHitStr;
             killHintText2.text = KillHitStr1;
-            // Slides the hint to 145 px below the top in 0.3 s. After 1.5 s it leaves to the right
-            // and then resets.
+            // Slides the hint to 145 px below the top in 0.3 s. 1.5 s after the last kill it leaves
+            // to the right and then resets.
             killHint.rectTransform.DOMove(new Vector2(Screen.width / 2, Screen.height - 145), 0.3f);
+            CancelInvoke(nameof(InvokKillHint));
             Invoke(nameof(InvokKillHint), 1.5f);
         }
     }

@@ -241,9 +241,9 @@ public class KinfeControl : MonoBehaviour {
         //碰撞敌人主角
         if (other.transform.tag.Contains("Leader")) {
             Leader otherLeader = other.gameObject.GetComponent<Leader>();
-            // A leader is knocked out only if it carries fewer than 4 blades and this blade is on
-            // an active ring.
-            if (state != KinfeState.normal && this.transform.parent != null && center.state != KinfeState.normal && otherLeader.center.KinfeNum < 4)
+            // A leader is knocked out only if it is alive, carries fewer than 4 blades and this
+            // blade is on an active ring.
+            if (state != KinfeState.normal && this.transform.parent != null && center.state != KinfeState.normal && otherLeader.center.KinfeNum < 4 && !otherLeader.IsDead)
             {
                 if (this.gameObject.layer == LayerMask.NameToLayer("Player"))
                 {
@@ -461,10 +461,10 @@ public class KinfeControl : MonoBehaviour {
     /// </summary>
 	private void IsVibrate()
     {
-        // The device vibrates once when the counter is at zero. The counter is static and shared,
-        // so one pulse covers about 5 s across all player blades.
+        // The device vibrates once when the counter is at zero. The counter is static and shared;
+        // each player blade adds its share of a frame, so one pulse covers about 5 s.
         if (CenterPos.f == 0f) { Handheld.Vibrate(); }
-        CenterPos.f++;
+        CenterPos.f += 1f / this.transform.parent.childCount;
 		if (CenterPos.f * Time.deltaTime > 5)
 		{
             CenterPos.f = 0f;

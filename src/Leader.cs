@@ -170,7 +170,7 @@ public class Leader : MonoBehaviour {
         this.transform.GetComponent<SpriteRenderer>().enabled = false;
         this.transform.GetComponent<CircleCollider2D>().enabled = false;
         this.transform.GetComponent<Leader>().enabled = false;
-        Destroy(this.GetComponent<Rigidbody>());
+        Destroy(this.GetComponent<Rigidbody2D>());
         
     }
 
@@ -306,7 +306,7 @@ public class Leader : MonoBehaviour {
                                         // 6.5 the leader flanks 5 units beside the target, and
                                         // past 6.5 it resets.
                                         ainCount++;
-                                        if (ainCount > 4.5)
+                                        if (ainCount > 4.5 && ainCount <= 6.5)
                                         {
                                             Debug.DrawLine(this.transform.position, results[i].transform.position);
                                             if (obj != null)
@@ -317,7 +317,7 @@ public class Leader : MonoBehaviour {
                                                 }
                                                 else
                                                 {
-                                                    searchPos = new Vector3(obj.transform.position.x + 5f, obj.transform.position.y - 5f, 1);
+                                                    searchPos = new Vector3(obj.transform.position.x + 5f, obj.transform.position.y, 1);
                                                 }
                                                 EndSearch();
                                                 break;
@@ -383,7 +383,8 @@ public class Leader : MonoBehaviour {
             this.transform.position = Vector3.MoveTowards(this.transform.position, searchPos, speed * Time.deltaTime);
 
             if (levelNum == 0) {
-                if (Vector3.Distance(searchPos, this.transform.position) < 1)
+                // Speed 0 means it already stands in defence, waiting for its StartSearch.
+                if (Vector3.Distance(searchPos, this.transform.position) < 1 && speed != 0)
                 {
                     EndSearch();
                     DefenseOpen();

@@ -211,6 +211,7 @@ public class PlayerControl : MonoBehaviour
             if (transform.GetChild(0).GetComponent<CenterPos>())
             {
                 center.state = KinfeState.attack;
+                ani.SetTrigger("Idle");
                 isMove = true;
                 //按下鼠标后放开中心点刚体开启移动
                 center.isCenterRig = false;
@@ -227,9 +228,9 @@ public class PlayerControl : MonoBehaviour
             {
                 return;
             }
-            m_MouseWorldPos.z = 1;
             //角色移动
             this.transform.position = Vector3.MoveTowards(this.transform.position, m_MouseWorldPos + MouseDisance, (isSpeedUp ? speed * 2 : speed) * Time.deltaTime);
+            m_MouseWorldPos.z = 1;
         }
 
         //当鼠标松开时角色停止移动
@@ -241,6 +242,7 @@ public class PlayerControl : MonoBehaviour
             if (transform.GetChild(0).GetComponent<CenterPos>())
             {
                 center.state = KinfeState.defense;
+                ani.SetTrigger("Defense");
                 isMove = false;
             }
         }

@@ -155,11 +155,6 @@ namespace UnityEngine
         public void Pause() => isPlaying = false;
     }
 
-    /// <summary>Unity's 3D body exists only as a type here.</summary>
-    public class Rigidbody : Component
-    {
-    }
-
     public static class Resources
     {
         public static T Load<T>(string path) where T : Object => EngineLoop.Resources(path).OfType<T>().FirstOrDefault();

@@ -94,6 +94,7 @@ public class MatchTests : HostFixture
         Start(android: true);
         Run("click PlayBtn", "frames 2", "down 640 360", "frames 1", "up", "frames 1");
         DragAndRelease();
+        Assert.Equal(0, Player.transform.position.z);
     }
 
     static float Angle(Vector3 v) => Mathf.Atan2(v.y, v.x) * Mathf.Rad2Deg;
