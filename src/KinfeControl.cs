@@ -241,17 +241,17 @@ public class KinfeControl : MonoBehaviour {
         //碰撞敌人主角
         if (other.transform.tag.Contains("Leader")) {
             Leader otherLeader = other.gameObject.GetComponent<Leader>();
-            // A leader is knocked out only if it is alive, carries fewer than 4 blades and this
-            // blade is on an active ring.
-            if (state != KinfeState.normal && this.transform.parent != null && center.state != KinfeState.normal && otherLeader.center.KinfeNum < 4 && !otherLeader.IsDead)
+            // A leader is knocked out only if it carries fewer than 4 blades and this blade is on
+            // an active ring.
+            if (state != KinfeState.normal && this.transform.parent != null && center.state != KinfeState.normal && otherLeader.center.KinfeNum < 4)
             {
+                // This guard stops a leader that is already dead from being counted twice in
+                // KillNum, the sound and the kill hint, whichever ring hits it.
+                if (otherLeader.IsDead) {
+                    return;
+                }
                 if (this.gameObject.layer == LayerMask.NameToLayer("Player"))
                 {
-                    // This guard stops a leader that is already dead from being counted twice in
-                    // KillNum and the sound.
-                    if (otherLeader.IsDead) {
-                        return;
-                    }
                     SoundController.Instance.PlayMusic("Defeat");
                     isAni = true;
                     otherLeader.IsDead = true;

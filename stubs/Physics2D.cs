@@ -84,9 +84,9 @@ namespace UnityEngine
         static readonly bool[,] ignored = new bool[32, 32];
         static readonly Dictionary<(Collider2D, Collider2D), bool> touching = new Dictionary<(Collider2D, Collider2D), bool>();
 
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        public static void IgnoreLayerCollision(int layer1, int layer2)
         {
-            ignored[layer1, layer2] = ignored[layer2, layer1] = ignore;
+            ignored[layer1, layer2] = ignored[layer2, layer1] = true;
         }
 
         internal static void Reset()
