@@ -17,7 +17,7 @@ public class CenterPos : MonoBehaviour
     PlayerControl Player;
     Leader leader;
     [HideInInspector]
-    public static float f;
+    public static float vibrateFrames;
     [HideInInspector]
     public static bool isVibrate;
     public static CenterPos instance=null;

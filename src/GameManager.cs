@@ -41,7 +41,7 @@ public class GameManager : MonoBehaviour
         GameObject.Find("Player").GetComponent<PlayerControl>().enabled = true;
         int LevelLeaderNum = data.levels[LevelNum].LevelLeader;
         int LevelObstacleNum = data.levels[LevelNum].LevelObstacle;
-        int ewat = 0, enat = 0, enathh = 0;
+        int diffOneCount = 0, diffTwoCount = 0, diffThrCount = 0;
         GameObject LeaderPrb = data.LeaderPrb;
         GameObject ObstaclePrbOne = data.ObstaclePrbOne;
         GameObject ObstaclePrbTwo = data.ObstaclePrbTwo;
@@ -63,46 +63,46 @@ public class GameManager : MonoBehaviour
             p1.GetComponent<Leader>().center.Name = nameList[random];
             nameList.RemoveAt(random);
             // One sprite is chosen per rival so all of its knives match.
-            int spers = Random.Range(0,data.sprites.Length);
+            int spriteIndex = Random.Range(0,data.sprites.Length);
             // Tiers fill in order. The first LevelDiffOneNum rivals get 2–3 knives, the next
             // LevelDiffTwoNum get 6–11, and the next LevelDiffThrNum get 8–13, since the upper
             // bound is exclusive. With counts 2, 1, 1 and five rivals, the fifth matches no tier
             // and gets no extra knives.
-            if (ewat < data.levels[LevelNum].LevelDiffOneNum)
+            if (diffOneCount < data.levels[LevelNum].LevelDiffOneNum)
             {
-                int _InstantiateNum = Random.Range(2, 4);
-                for (int j = 0; j < _InstantiateNum; j++)
+                int kinfeCount = Random.Range(2, 4);
+                for (int j = 0; j < kinfeCount; j++)
                 {
                     GameObject g = Instantiate(LeaderKinfe, p1.transform.GetChild(0));
-                    g.GetComponent<SpriteRenderer>().sprite = data.sprites[spers].KinfeSprite;
+                    g.GetComponent<SpriteRenderer>().sprite = data.sprites[spriteIndex].KinfeSprite;
                     g.layer = LayerMask.NameToLayer(name);
                 }
                 p1.GetComponent<Leader>().levelNum = 0;
-                ewat++;
+                diffOneCount++;
             }
-            else if (enat < data.levels[LevelNum].LevelDiffTwoNum)
+            else if (diffTwoCount < data.levels[LevelNum].LevelDiffTwoNum)
             {
-                int _InstantiateNum = Random.Range(6, 12);
-                for (int j = 0; j < _InstantiateNum; j++)
+                int kinfeCount = Random.Range(6, 12);
+                for (int j = 0; j < kinfeCount; j++)
                 {
                     GameObject g = Instantiate(LeaderKinfe, p1.transform.GetChild(0));
-                    g.GetComponent<SpriteRenderer>().sprite = data.sprites[spers].KinfeSprite;
+                    g.GetComponent<SpriteRenderer>().sprite = data.sprites[spriteIndex].KinfeSprite;
                     g.layer = LayerMask.NameToLayer(name);
                 }
                 p1.GetComponent<Leader>().levelNum = 1;
-                enat++;
+                diffTwoCount++;
             }
-            else if (enathh < data.levels[LevelNum].LevelDiffThrNum)
+            else if (diffThrCount < data.levels[LevelNum].LevelDiffThrNum)
             {
-                int _InstantiateNum = Random.Range(8, 14);
-                for (int j = 0; j < _InstantiateNum; j++)
+                int kinfeCount = Random.Range(8, 14);
+                for (int j = 0; j < kinfeCount; j++)
                 {
                     GameObject g = Instantiate(LeaderKinfe, p1.transform.GetChild(0));
-                    g.GetComponent<SpriteRenderer>().sprite = data.sprites[spers].KinfeSprite;
+                    g.GetComponent<SpriteRenderer>().sprite = data.sprites[spriteIndex].KinfeSprite;
                     g.layer = LayerMask.NameToLayer(name);
                 }
                 p1.GetComponent<Leader>().levelNum = 2;
-                enathh++;
+                diffThrCount++;
             }
         }
         for (int i = 0; i < LevelObstacleNum; i++)

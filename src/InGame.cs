@@ -28,8 +28,8 @@ public class InGame : MonoBehaviour
     private int RankingNum;
 
     public static string HintStr;  //胜负说明
-    public static string KillHitStr;   //击杀提示1
-    public static string KillHitStr1;  //击杀提示2
+    public static string KillHintStr;   //击杀提示1
+    public static string KillHintStr1;  //击杀提示2
 
     //击杀动画提示
     public GameObject killImg;              
@@ -62,7 +62,7 @@ public class InGame : MonoBehaviour
         }
         // Static strings outlive scene loads, so they are cleared at the start of each round.
         HintStr = string.Empty;
-        KillHitStr = string.Empty;
+        KillHintStr = string.Empty;
     }
     // Start is called before the first frame update
     void Start()
@@ -113,7 +113,7 @@ public class InGame : MonoBehaviour
             // frames from granting points again.
             SoundController.Instance.PlayMusic("Result");
             SoundController.Instance.CloseMusic("Hint");
-            int ImprotantNum = 0;
+            int KillAwardNum = 0;
             int RankAwardNum = 0;
             int RestNum = 0;
 
@@ -133,22 +133,22 @@ public class InGame : MonoBehaviour
             {
                 // 2–4 kills give 2, 5–6 give 4 and 7 or more give 5; fewer than 2 give nothing and
                 // keep the kill row hidden.
-                ImprotantNum = 2;
+                KillAwardNum = 2;
             }
             else if (center.KillNum > 4 && center.KillNum <= 6)
             {
-                ImprotantNum = 4;
+                KillAwardNum = 4;
             }
             else if (center.KillNum > 6)
             {
-                ImprotantNum = 5;
+                KillAwardNum = 5;
             }
 
-            if (ImprotantNum != 0)
+            if (KillAwardNum != 0)
             {
                 KillGame.SetActive(true);
                 awardKillText.text = KillStr[center.KillNum - 2];
-                awardKillNum.text = "+" + ImprotantNum;
+                awardKillNum.text = "+" + KillAwardNum;
             }
 
             //排名奖励
@@ -188,7 +188,7 @@ public class InGame : MonoBehaviour
 
             int totalNum = PlayerPrefs.GetInt("Current");
             // For example, 3 kills and second place add 2 + 4 = 6 to the stored total.
-            totalNum += ImprotantNum + RankAwardNum + RestNum;
+            totalNum += KillAwardNum + RankAwardNum + RestNum;
 
             // The stored total is capped at the last level's threshold.
             if (totalNum >= data.levels[data.levels.Length - 1].LevelUpgradeNum)
@@ -320,8 +320,8 @@ public class InGame : MonoBehaviour
                 StartPos = killHint.transform.position;
             }
             killHint.gameObject.SetActive(true);
-            killHintText1.text = KillHitStr;
-            killHintText2.text = KillHitStr1;
+            killHintText1.text = KillHintStr;
+            killHintText2.text = KillHintStr1;
             // Slides the hint to 145 px below the top in 0.3 s. 1.5 s after the last kill it leaves
             // to the right and then resets.
             killHint.rectTransform.DOMove(new Vector2(Screen.width / 2, Screen.height - 145), 0.3f);

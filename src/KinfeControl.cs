@@ -23,7 +23,7 @@ public class KinfeControl : MonoBehaviour {
     /// Frame counter shared by the bounce-off timer and the death scatter; it is reset to 0
     /// whenever either one finishes.
     /// </summary>
-    float h;
+    float frameCount;
     //添加Rigidbody对象
     [HideInInspector]
     public Rigidbody2D rigidbody;
@@ -69,7 +69,7 @@ public class KinfeControl : MonoBehaviour {
     /// <summary>
     /// Counts attack-on-defence hits this blade has taken; OnCollisionDispose resets it to 0.
     /// </summary>
-    public int i;
+    public int hitCount;
     #endregion
 
     void Start () {
@@ -97,13 +97,13 @@ public class KinfeControl : MonoBehaviour {
 			// Vibration only runs for blades on the Player layer, because the shared isVibrate
 			// flag is meant for the local player's ring.
 			if (CenterPos.isVibrate && this.gameObject.layer==LayerMask.NameToLayer("Player")) {
-				IsVibrate();
+				Vibrate();
             }
 		}
 		
         if (IsRig)
         {
-            KinfeFarceTime();
+            KinfeForceTime();
         }
         if (IsDead) {
             KinfeIsDead();
@@ -207,8 +207,8 @@ public class KinfeControl : MonoBehaviour {
                 OnCollisionDispose();
                 // A defending blade survives the first attacking hit and is knocked loose only on
                 // the second. The counter resets when it drops.
-                otherKinfe.i++;
-                if (otherKinfe.i > 1)
+                otherKinfe.hitCount++;
+                if (otherKinfe.hitCount > 1)
                 {
                     otherKinfe.OnKinfeAddForce(other);
                     otherKinfe.OnCollisionDispose();
@@ -268,8 +268,8 @@ public class KinfeControl : MonoBehaviour {
                 {
                     SoundController.Instance.PlayMusic("Die");
                 }
-                InGame.KillHitStr = center.Name;
-                InGame.KillHitStr1 = otherLeader.center.Name;
+                InGame.KillHintStr = center.Name;
+                InGame.KillHintStr1 = otherLeader.center.Name;
                 InGame.instance.InKillHint();
                 otherLeader.IsDead = true;
             }
@@ -378,7 +378,7 @@ public class KinfeControl : MonoBehaviour {
         {
             //震动处理
             if (center.transform.parent.tag.Contains("Player")) {
-                // A vibration cycle starts only if none is already running; IsVibrate clears the
+                // A vibration cycle starts only if none is already running; Vibrate clears the
                 // flag.
                 if (CenterPos.isVibrate==false) {
                     CenterPos.isVibrate = true;
@@ -403,7 +403,7 @@ public class KinfeControl : MonoBehaviour {
         // join sets it back to true.
         IsSettingPos = false;
         this.transform.parent = null;
-        i = 0;
+        hitCount = 0;
     }
     /// <summary>
     /// 小刀反射
@@ -430,25 +430,25 @@ public class KinfeControl : MonoBehaviour {
     /// <summary>
     /// 已经碰撞或者离开墙体小刀受力反弹脱落时间控制
     /// </summary>
-    private void KinfeFarceTime()
+    private void KinfeForceTime()
     {
         // The blade spins -20 degrees every frame while it flies loose.
         this.transform.Rotate(new Vector3(0, 0, -20));
-        h++;
+        frameCount++;
         // This timer counts frames times the current deltaTime, so it only approximates real
         // seconds. After about 0.5 s the blade becomes a frozen trigger on the Normal layer that
         // anyone can pick up.
-        if (h * Time.deltaTime > 0.5f)
+        if (frameCount * Time.deltaTime > 0.5f)
         {
             this.box.isTrigger = true;
             this.gameObject.layer = LayerMask.NameToLayer("Normal");
             rigidbody.constraints = RigidbodyConstraints2D.FreezePositionX | RigidbodyConstraints2D.FreezePositionY | RigidbodyConstraints2D.FreezeRotation;
             IsRig = false;
-            h = 0;
+            frameCount = 0;
 
         }
 		// After about 0.1 s, ring placement is allowed again for all blades.
-		if (h * Time.deltaTime > 0.1f)
+		if (frameCount * Time.deltaTime > 0.1f)
 		{
             IsSettingPos = true;
 
@@ -459,15 +459,15 @@ public class KinfeControl : MonoBehaviour {
     /// <summary>
     /// 震动
     /// </summary>
-	private void IsVibrate()
+	private void Vibrate()
     {
         // The device vibrates once when the counter is at zero. The counter is static and shared;
         // each player blade adds its share of a frame, so one pulse covers about 5 s.
-        if (CenterPos.f == 0f) { Handheld.Vibrate(); }
-        CenterPos.f += 1f / this.transform.parent.childCount;
-		if (CenterPos.f * Time.deltaTime > 5)
+        if (CenterPos.vibrateFrames == 0f) { Handheld.Vibrate(); }
+        CenterPos.vibrateFrames += 1f / this.transform.parent.childCount;
+		if (CenterPos.vibrateFrames * Time.deltaTime > 5)
 		{
-            CenterPos.f = 0f;
+            CenterPos.vibrateFrames = 0f;
             CenterPos.isVibrate = false;
             
 		}
@@ -480,9 +480,9 @@ public class KinfeControl : MonoBehaviour {
     /// </summary>
     private void Animation()
     {
-        // a counts frames for this blade's kill animation. The sound plays once per animation,
+        // aniFrameCount times this blade's kill animation. The sound plays once per animation,
         // guarded by isAniOver.
-        a++;
+        aniFrameCount++;
         if (this.gameObject.layer == LayerMask.NameToLayer("Player"))
         {
             if (this.transform.parent != null && this.transform.parent.tag.Contains("CenterPos")) {
@@ -491,18 +491,18 @@ public class KinfeControl : MonoBehaviour {
                     SoundController.Instance.snicker.Play();
                     isAniOver = true;
                 }
-                if (a * Time.deltaTime < 0.2f)
+                if (aniFrameCount * Time.deltaTime < 0.2f)
                 {
                     // For roughly the first 0.2 s, the snicker trigger fires every frame.
                     FindObjectOfType<PlayerControl>().ani.SetTrigger("Snicker");
                 }
                 // After about 2.5 s the animation resets, and the pose follows the centre's
                 // current ring state.
-                if (a * Time.deltaTime > 2.5f)
+                if (aniFrameCount * Time.deltaTime > 2.5f)
                 {
                     isAni = false;
                     isAniOver = false;
-                    a = 0;
+                    aniFrameCount = 0;
                     if (center.state == KinfeState.attack)
                     {
                         this.transform.parent.parent.GetComponent<PlayerControl>().ani.SetTrigger("Idle");
@@ -532,21 +532,21 @@ public class KinfeControl : MonoBehaviour {
          float y = 0;
         // A random scatter is drawn and set on the first frame only, so it lasts until the blade
         // settles.
-        if (h == 0) {
+        if (frameCount == 0) {
             
             x = Random.Range(-4, 4);
             y = Random.Range(-4,4);
             rigidbody.velocity = new Vector2(x, y);
         }
-        h++;
+        frameCount++;
 		// After about 0.3 s the dead blade is turned into a frozen, pickable ground item.
-		if (h * Time.deltaTime > 0.3f)
+		if (frameCount * Time.deltaTime > 0.3f)
 		{
             IsSettingPos = true;
             this.box.isTrigger = true;
             this.gameObject.layer = LayerMask.NameToLayer("Normal");
             rigidbody.constraints = RigidbodyConstraints2D.FreezePositionX | RigidbodyConstraints2D.FreezePositionY | RigidbodyConstraints2D.FreezeRotation;
-            h = 0;
+            frameCount = 0;
             IsDead = false;
          
 		}
@@ -567,29 +567,29 @@ public class KinfeControl : MonoBehaviour {
 			float angle = 0;
             // The ring radius grows 0.04 per blade from 1 and is capped at 3.2. For example, 10
             // blades give 1.4, and 55 or more blades hit the cap.
-            float kinfeRadio = 1 + center.KinfeNum * 0.04f;
-			if (kinfeRadio>=3.2) {
-				kinfeRadio = 3.2f;
+            float kinfeRadius = 1 + center.KinfeNum * 0.04f;
+			if (kinfeRadius>=3.2) {
+				kinfeRadius = 3.2f;
 			}
-            int x = this.transform.GetSiblingIndex();
+            int index = this.transform.GetSiblingIndex();
             angle = 360f / this.transform.parent.childCount;
 			// The ring is placed around the parent's local position using an index share of 360
 			// degrees. 3.14 approximates pi, which skews the angles slightly.
-			float n = this.transform.parent.localPosition.x + kinfeRadio * Mathf.Cos(x * angle * 3.14f / 180);
-			float m = this.transform.parent.localPosition.y + kinfeRadio * Mathf.Sin(x * angle * 3.14f / 180);
+			float posX = this.transform.parent.localPosition.x + kinfeRadius * Mathf.Cos(index * angle * 3.14f / 180);
+			float posY = this.transform.parent.localPosition.y + kinfeRadius * Mathf.Sin(index * angle * 3.14f / 180);
             if (IsJoinPos)
             {
 	            // A newly joined blade slides in at 0.3 per frame. Once it is within 0.2 of its
 	            // slot, it snaps there every frame.
-	            this.transform.localPosition = Vector3.MoveTowards(this.transform.localPosition, new Vector3(n, m, 1), 0.3f);
-	            if ((new Vector3(n, m, 1) - this.transform.localPosition).magnitude < 0.2f)
+	            this.transform.localPosition = Vector3.MoveTowards(this.transform.localPosition, new Vector3(posX, posY, 1), 0.3f);
+	            if ((new Vector3(posX, posY, 1) - this.transform.localPosition).magnitude < 0.2f)
 	            {
 		            IsJoinPos = false;
 	            }
             }
             else
             {
-	            this.transform.localPosition = new Vector3(n, m, 1);
+	            this.transform.localPosition = new Vector3(posX, posY, 1);
             }
         }
         
@@ -600,11 +600,11 @@ public class KinfeControl : MonoBehaviour {
     /// <param name="other"></param>
 	private void ReplaceKinfeTexture(Collider2D other) {
         if (center != null) {
-            string n=center.kinfeName;
-            this.transform.GetComponent<SpriteRenderer>().sprite=PPTextureManage.instance.LoadAtlasSprite("Weapons", n);
+            string spriteName=center.kinfeName;
+            this.transform.GetComponent<SpriteRenderer>().sprite=PPTextureManage.instance.LoadAtlasSprite("Weapons", spriteName);
             // The sprite is loaded a second time if its name does not match the blade name.
-            if (this.transform.GetComponent<SpriteRenderer>().sprite.name!=n) {
-                this.transform.GetComponent<SpriteRenderer>().sprite = PPTextureManage.instance.LoadAtlasSprite("Weapons", n);
+            if (this.transform.GetComponent<SpriteRenderer>().sprite.name!=spriteName) {
+                this.transform.GetComponent<SpriteRenderer>().sprite = PPTextureManage.instance.LoadAtlasSprite("Weapons", spriteName);
             }
             if (center.transform.parent.tag.Contains("Player"))
             {
@@ -623,5 +623,5 @@ public class KinfeControl : MonoBehaviour {
         }
     }
     bool isAniOver = false;
-    float a = 0;
+    float aniFrameCount = 0;
 }

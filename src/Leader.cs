@@ -91,27 +91,27 @@ public class Leader : MonoBehaviour {
     {
         if (other.transform.tag.Contains("Kinfe"))
         {
-            KinfeControl mkinfe = other.GetComponent<KinfeControl>();
+            KinfeControl otherKinfe = other.GetComponent<KinfeControl>();
             // Only loose blades can be picked up by walking into them; blades on a ring are
             // handled by blade collisions.
-            if (mkinfe != null && mkinfe.state == KinfeState.normal)
+            if (otherKinfe != null && otherKinfe.state == KinfeState.normal)
             {
                 //刚体处理
-                mkinfe.IsRig = false;
+                otherKinfe.IsRig = false;
                 KinfeControl.IsSettingPos = true;
                 other.transform.parent = this.transform.GetChild(0);
                 if (other.transform.parent == null)
                 {
 					other.transform.parent = this.transform.GetChild(0);
-                    mkinfe.center = other.transform.parent.GetComponent<CenterPos>();
+                    otherKinfe.center = other.transform.parent.GetComponent<CenterPos>();
                 }
-				mkinfe.rigidbody.constraints = RigidbodyConstraints2D.FreezePositionX | RigidbodyConstraints2D.FreezePositionY| RigidbodyConstraints2D.FreezeRotation;
-				mkinfe.center = other.transform.parent.GetComponent<CenterPos>();
+				otherKinfe.rigidbody.constraints = RigidbodyConstraints2D.FreezePositionX | RigidbodyConstraints2D.FreezePositionY| RigidbodyConstraints2D.FreezeRotation;
+				otherKinfe.center = other.transform.parent.GetComponent<CenterPos>();
 
 				//状态切换处理
 				other.gameObject.layer = this.gameObject.layer;
-                mkinfe.box.isTrigger = false;
-                mkinfe.IsJoinPos = true;
+                otherKinfe.box.isTrigger = false;
+                otherKinfe.IsJoinPos = true;
                 ReplaceKinfeTexture(other);
             }
             
@@ -437,15 +437,15 @@ public class Leader : MonoBehaviour {
         EndSearch();
     }
     float ainCount;
-    int f = 0;
+    int frameCount = 0;
     bool isJudgeNum = false;
 
     /// <summary>
     /// 动画播放
     /// </summary>
-    private void AinJudge()
+    private void AniJudge()
     {
-        // This runs only where AinJudge is called. The flag arms at 20 or more blades and clears
+        // This runs only where AniJudge is called. The flag arms at 20 or more blades and clears
         // after about 2 s spent at 5 or fewer.
         if (center.KinfeNum >= 20) {
             isJudgeNum = true;
@@ -454,12 +454,12 @@ public class Leader : MonoBehaviour {
         {
             if (center.KinfeNum <= 5)
             {
-                f++;
+                frameCount++;
             }
 
-            if (f * Time.deltaTime > 2)
+            if (frameCount * Time.deltaTime > 2)
             {
-                f = 0;
+                frameCount = 0;
                 isJudgeNum = false;
             }
         }

@@ -152,15 +152,15 @@ public class MainManager : MonoBehaviour
     {
 
         bool IsUp = true;
-        float HigtNum = 7.5f;
+        float HeightNum = 7.5f;
         float DownNum = 2.5f;
         while (true)
         {
             if (IsUp)
             {
 
-                mainCamera.orthographicSize = Mathf.MoveTowards(mainCamera.orthographicSize, HigtNum, 0.5f);
-                if (mainCamera.orthographicSize >= HigtNum)
+                mainCamera.orthographicSize = Mathf.MoveTowards(mainCamera.orthographicSize, HeightNum, 0.5f);
+                if (mainCamera.orthographicSize >= HeightNum)
                 {
                     mainCamera.orthographicSize = 7.5f;
                     IsUp = false;

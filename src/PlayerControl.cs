@@ -27,8 +27,8 @@ public class PlayerControl : MonoBehaviour
     /// </summary>
     private float CameraRadius = 0.05f; //摄像机半径大小，微调使用
     private Camera mainCamera;          //主摄像机
-    private Vector3 MouseDisance = new Vector3();
-    private float HigtNum = 1;                  //摄像机高度系数
+    private Vector3 MouseDistance = new Vector3();
+    private float HeightNum = 1;                  //摄像机高度系数
     private bool isJudgeNum;            //胜负条件
     private int judgeCount;             //时间系数
     // Start is called before the first frame update
@@ -47,7 +47,7 @@ public class PlayerControl : MonoBehaviour
             return;
         }
         //动画状态机控制
-        AinJudge();
+        AniJudge();
 
         if(Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer)
         {
@@ -131,7 +131,7 @@ public class PlayerControl : MonoBehaviour
             //协程让主摄像机根据角色匕首数量缩放
             StartCoroutine(nameof(CameraUp));
             //角色跟鼠标之间位置的偏移
-            MouseDisance = this.transform.position - Camera.main.ScreenToWorldPoint(new Vector3(Input.mousePosition.x, Input.mousePosition.y, 0));
+            MouseDistance = this.transform.position - Camera.main.ScreenToWorldPoint(new Vector3(Input.mousePosition.x, Input.mousePosition.y, 0));
             mouseDown = Camera.main.ScreenToWorldPoint(new Vector3(Input.mousePosition.x, Input.mousePosition.y, 0));
 
             if (transform.GetChild(0).GetComponent<CenterPos>())
@@ -160,7 +160,7 @@ public class PlayerControl : MonoBehaviour
             }
 
             //让角色移动到鼠标点跟角色间的差值，就不会看到玩家直接被移动到鼠标点中，看起来更顺畅
-            this.transform.position = Vector3.MoveTowards(this.transform.position, m_MouseWorldPos + MouseDisance, (isSpeedUp ? speed * 2 : speed) * Time.deltaTime);
+            this.transform.position = Vector3.MoveTowards(this.transform.position, m_MouseWorldPos + MouseDistance, (isSpeedUp ? speed * 2 : speed) * Time.deltaTime);
             m_MouseWorldPos.z = 1;
         }
 
@@ -205,7 +205,7 @@ public class PlayerControl : MonoBehaviour
             //协程让摄像机跟随角色匕首数量进行缩放
             StartCoroutine(nameof(CameraUp));
             //鼠标位置与角色位置的偏移
-            MouseDisance = this.transform.position - Camera.main.ScreenToWorldPoint(new Vector3(Input.GetTouch(0).position.x, Input.GetTouch(0).position.y, 0));
+            MouseDistance = this.transform.position - Camera.main.ScreenToWorldPoint(new Vector3(Input.GetTouch(0).position.x, Input.GetTouch(0).position.y, 0));
             mouseDown = Camera.main.ScreenToWorldPoint(new Vector3(Input.GetTouch(0).position.x, Input.GetTouch(0).position.y, 0));
 
             if (transform.GetChild(0).GetComponent<CenterPos>())
@@ -229,7 +229,7 @@ public class PlayerControl : MonoBehaviour
                 return;
             }
             //角色移动
-            this.transform.position = Vector3.MoveTowards(this.transform.position, m_MouseWorldPos + MouseDisance, (isSpeedUp ? speed * 2 : speed) * Time.deltaTime);
+            this.transform.position = Vector3.MoveTowards(this.transform.position, m_MouseWorldPos + MouseDistance, (isSpeedUp ? speed * 2 : speed) * Time.deltaTime);
             m_MouseWorldPos.z = 1;
         }
 
@@ -253,17 +253,17 @@ public class PlayerControl : MonoBehaviour
     IEnumerator CameraUp()
     {
         // Target size is 6 plus 0.05 per knife: 20 knives give 7, 60 give 9.
-        HigtNum = 1;
-        HigtNum += 5 + center.KinfeNum * CameraRadius;       
+        HeightNum = 1;
+        HeightNum += 5 + center.KinfeNum * CameraRadius;       
         while (true)
         {
             //当玩家数量变动过多则暂停协程让数量和高度一一对应
             StopCoroutine(nameof(CameraDown));
             // The size moves at most 0.05 per step, and WaitForSeconds(0) resumes it on a later
             // frame.
-            mainCamera.orthographicSize = Mathf.MoveTowards(mainCamera.orthographicSize, HigtNum, 0.05f);
+            mainCamera.orthographicSize = Mathf.MoveTowards(mainCamera.orthographicSize, HeightNum, 0.05f);
             // Ends at the target, or at size 10 whatever the knife count.
-            if(HigtNum - mainCamera.orthographicSize <= 0)
+            if(HeightNum - mainCamera.orthographicSize <= 0)
             {
                 break;
             }
@@ -329,7 +329,7 @@ public class PlayerControl : MonoBehaviour
     /// <summary>
     /// 玩家动画状态机控制
     /// </summary>
-    private void AinJudge()
+    private void AniJudge()
     {
         // Reaching 20 knives arms the check; dropping to 5 or fewer afterwards plays the loser
         // sound and animation.
@@ -389,11 +389,11 @@ public class PlayerControl : MonoBehaviour
     /// <param name="other"></param>
     void ReplaceKinfeTexture(Collider2D other)
     {
-        string path = center.kinfeName;
+        string spriteName = center.kinfeName;
         // An empty skin name keeps the knife's current sprite.
-        if(path != string.Empty)
+        if(spriteName != string.Empty)
         {
-            other.transform.GetComponent<SpriteRenderer>().sprite = PPTextureManage.instance.LoadAtlasSprite("Weapons", path);
+            other.transform.GetComponent<SpriteRenderer>().sprite = PPTextureManage.instance.LoadAtlasSprite("Weapons", spriteName);
         }
     }
 }

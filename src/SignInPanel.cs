@@ -10,7 +10,7 @@ using System;
 /// </summary>
 public class SignInPanel : MonoBehaviour
 {
-    bool isTure;
+    bool isUnlocked;
     void Start()
     {
 
@@ -36,12 +36,12 @@ public class SignInPanel : MonoBehaviour
             }
             for (int i = index + 1; i < transform.GetChild(1).childCount; i++)
             {
-                // isTure lets only the first unclaimed day unlock, and only after 24 hours have
+                // isUnlocked lets only the first unclaimed day unlock, and only after 24 hours have
                 // passed since the last claim.
-                if (JudgeTime() && isTure == false)
+                if (JudgeTime() && isUnlocked == false)
                 {
                     transform.GetChild(1).GetChild(i).GetComponent<Button>().enabled = true;
-                    isTure = true;
+                    isUnlocked = true;
                 }
                 else
                 {

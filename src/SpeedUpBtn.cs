@@ -13,10 +13,10 @@ public class SpeedUpBtn : MonoBehaviour
     public float speedNum = 100;
     private PlayerControl player;
     /// <summary>
-    /// Frame counter; a tick fires once f frames of the current delta exceed 0.1 s, about every 0.1
+    /// Frame counter; a tick fires once these frames of the current delta exceed 0.1 s, about every 0.1
     /// s at a steady frame rate.
     /// </summary>
-    private int f;
+    private int frameCount;
     private bool IsSpeedUp;
     private float recoverNum;
 
@@ -50,9 +50,9 @@ public class SpeedUpBtn : MonoBehaviour
                 IsSpeedUp = true;
                 if (IsSpeedUp)
                 {
-                    f++;
+                    frameCount++;
                     player.isSpeedUp = true;
-                    if (f * Time.deltaTime > 0.1f)
+                    if (frameCount * Time.deltaTime > 0.1f)
                     {
                         speedNum -= 2;
                         if (speedNum <= 0)
@@ -64,7 +64,7 @@ public class SpeedUpBtn : MonoBehaviour
                         sb.Append("%");
                         speedText.text = sb.ToString();
                         sb.Length = 0;
-                        f = 0;
+                        frameCount = 0;
                     }
                 }
             }
@@ -74,7 +74,7 @@ public class SpeedUpBtn : MonoBehaviour
                 player.isSpeedUp = false;
 
                 IsSpeedUp = false;
-                f = 0;
+                frameCount = 0;
             }
         }
         //不按按钮的处理
@@ -84,8 +84,8 @@ public class SpeedUpBtn : MonoBehaviour
             //回复逻辑
             if (speedNum <= 100)
             {
-                f++;
-                if (f * Time.deltaTime > 0.1f)
+                frameCount++;
+                if (frameCount * Time.deltaTime > 0.1f)
                 {
                     speedNum += recoverNum;
                     if (speedNum >= 100)
@@ -98,7 +98,7 @@ public class SpeedUpBtn : MonoBehaviour
                     sb.Append("%");
                     speedText.text = sb.ToString();
                     sb.Length = 0;
-                    f = 0;
+                    frameCount = 0;
                 }
 
             }

@@ -2,7 +2,7 @@ using UnityEngine;
 
 
 /// <summary>
-/// Moves one arena wall to one of three preset inward positions, chosen by stage i.
+/// Moves one arena wall to one of three preset inward positions, chosen by stage.
 /// </summary>
 public class WallContral : MonoBehaviour
 {
@@ -17,7 +17,7 @@ public class WallContral : MonoBehaviour
     /// Stage 1, 2 or 3, set by MoveWalls; other values leave the wall still while IsMove stays
     /// true.
     /// </summary>
-    public int i;
+    public int stage;
 
     bool IsChange;
 
@@ -33,7 +33,7 @@ public class WallContral : MonoBehaviour
     }
     private void ShrinkMap()
     {
-        switch (i)
+        switch (stage)
         {
 
             case 1:
@@ -71,10 +71,10 @@ public class WallContral : MonoBehaviour
         }
     }
 
-    public void MoveWalls(int a, bool ismove)
+    public void MoveWalls(int stage, bool isMove)
     {
-        this.i = a;
-        IsMove = ismove;
+        this.stage = stage;
+        IsMove = isMove;
         // Each call adds another repeating toggle; only reaching the target cancels them all.
         this.InvokeRepeating("InvokChange", 0.1f, 0.4f);
 

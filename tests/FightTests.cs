@@ -80,7 +80,7 @@ public class FightTests : HostFixture
         RunUntilThePlayerLosesAKnife();
         Assert.InRange(PlayerKnives, 1, 5);
         Assert.Equal(rivalKnives, rival.center.transform.childCount);
-        Assert.Contains(Children(rival.center.transform), k => k.GetComponent<KinfeControl>().i == 1);
+        Assert.Contains(Children(rival.center.transform), k => k.GetComponent<KinfeControl>().hitCount == 1);
         Run("frames 60");
         Assert.True(rival.center.transform.childCount < rivalKnives);
 

@@ -36,7 +36,7 @@ public abstract class HostFixture : IDisposable
         File.WriteAllLines(prefsPath, (prefs ?? new Dictionary<string, string>()).Select(p => p.Key + "\t" + p.Value));
         KinfeControl.IsSettingPos = true;
         CenterPos.isVibrate = false;
-        CenterPos.f = 0;
+        CenterPos.vibrateFrames = 0;
         host = new GameHost(scene, android, 7);
         return host;
     }
