@@ -42,15 +42,11 @@ public class GameManager : MonoBehaviour
         int LevelLeaderNum = data.levels[LevelNum].LevelLeader;
         int LevelObstacleNum = data.levels[LevelNum].LevelObstacle;
         int diffOneCount = 0, diffTwoCount = 0, diffThrCount = 0;
-        GameObject LeaderPrb = data.LeaderPrb;
-        GameObject ObstaclePrbOne = data.ObstaclePrbOne;
-        GameObject ObstaclePrbTwo = data.ObstaclePrbTwo;
-        GameObject LeaderKinfe = data.LeaderKinfe;
 
 
         for (int i = 0; i < LevelLeaderNum; i++)
         {
-            GameObject p1 = Instantiate(LeaderPrb);
+            GameObject p1 = Instantiate(data.LeaderPrb);
             string name = "Leader" + (i + 1);
             leaders.Add(p1);
             p1.name = name;
@@ -73,7 +69,7 @@ public class GameManager : MonoBehaviour
                 int kinfeCount = Random.Range(2, 4);
                 for (int j = 0; j < kinfeCount; j++)
                 {
-                    GameObject g = Instantiate(LeaderKinfe, p1.transform.GetChild(0));
+                    GameObject g = Instantiate(data.LeaderKinfe, p1.transform.GetChild(0));
                     g.GetComponent<SpriteRenderer>().sprite = data.sprites[spriteIndex].KinfeSprite;
                     g.layer = LayerMask.NameToLayer(name);
                 }
@@ -85,7 +81,7 @@ public class GameManager : MonoBehaviour
                 int kinfeCount = Random.Range(6, 12);
                 for (int j = 0; j < kinfeCount; j++)
                 {
-                    GameObject g = Instantiate(LeaderKinfe, p1.transform.GetChild(0));
+                    GameObject g = Instantiate(data.LeaderKinfe, p1.transform.GetChild(0));
                     g.GetComponent<SpriteRenderer>().sprite = data.sprites[spriteIndex].KinfeSprite;
                     g.layer = LayerMask.NameToLayer(name);
                 }
@@ -97,7 +93,7 @@ public class GameManager : MonoBehaviour
                 int kinfeCount = Random.Range(8, 14);
                 for (int j = 0; j < kinfeCount; j++)
                 {
-                    GameObject g = Instantiate(LeaderKinfe, p1.transform.GetChild(0));
+                    GameObject g = Instantiate(data.LeaderKinfe, p1.transform.GetChild(0));
                     g.GetComponent<SpriteRenderer>().sprite = data.sprites[spriteIndex].KinfeSprite;
                     g.layer = LayerMask.NameToLayer(name);
                 }
@@ -111,11 +107,11 @@ public class GameManager : MonoBehaviour
             switch (Random.Range(1, 3))
             {
                 case 1:
-                    GameObject p2 = Instantiate(ObstaclePrbOne, Obstacle);
+                    GameObject p2 = Instantiate(data.ObstaclePrbOne, Obstacle);
                     p2.transform.position = NodeControl.instance.RandomOneObstacleNodeNode().position;
                     break;
                 case 2:
-                    GameObject p3 = Instantiate(ObstaclePrbTwo, Obstacle);
+                    GameObject p3 = Instantiate(data.ObstaclePrbTwo, Obstacle);
                     p3.transform.position = NodeControl.instance.RandomOneObstacleNodeNode().position;
                     break;
 

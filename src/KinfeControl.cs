@@ -156,7 +156,7 @@ public class KinfeControl : MonoBehaviour {
 		// degrees and index 3 gives 90 degrees. The angle is rebuilt every frame, so reordering
 		// the children rotates the ring.
 		float angleValue = 360f / this.transform.parent.childCount;
-		float Angle = -90 - 90f + angleValue * this.transform.GetSiblingIndex();
+		float Angle = -180f + angleValue * this.transform.GetSiblingIndex();
 		this.transform.localRotation = Quaternion.Euler(0, 0, Angle);
 
     }
@@ -175,7 +175,7 @@ public class KinfeControl : MonoBehaviour {
         float angleValue = 360f / this.transform.parent.childCount;
 
         // Example: with 4 blades, index 2 gives 180 - 90 = 90 degrees.
-        float Angle = angleValue * this.transform.GetSiblingIndex() + -90f;
+        float Angle = angleValue * this.transform.GetSiblingIndex() - 90f;
         this.transform.localRotation = Quaternion.Euler(0, 0, Angle);
     }
 
@@ -308,7 +308,6 @@ public class KinfeControl : MonoBehaviour {
             }
         }
         if (other.transform.tag.Contains("Kinfe")) {
-            KinfeControl mkinfe = other.transform.GetComponent<KinfeControl>();
             //自身NULL处理
             if (center != null)
             {

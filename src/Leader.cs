@@ -182,8 +182,6 @@ public class Leader : MonoBehaviour {
         // Cast distance equals the radius, in a fixed diagonal direction. The first matching hit
         // decides the action, and break stops the scan.
         RaycastHit2D[] results = Physics2D.CircleCastAll(this.transform.position, radius, Vector2.one, radius, layer);
-        //更新探测层级
-        LayerMask nextLayer = 0;
         if (results.Length > 0)
         {
             for (int i = 0; i < results.Length; i++)

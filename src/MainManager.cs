@@ -29,7 +29,7 @@ public class MainManager : MonoBehaviour
         if (PlayerPrefs.GetInt("Game") != 1)
         {
             PlayerPrefs.SetInt("Level", 0);
-            PlayerPrefs.SetInt("Sprites", 0); ;
+            PlayerPrefs.SetInt("Sprites", 0);
             PlayerPrefs.SetInt("Music", 1);
         }
         data = MyScriptsSaveData.GetManagerVars();
@@ -162,7 +162,7 @@ public class MainManager : MonoBehaviour
                 mainCamera.orthographicSize = Mathf.MoveTowards(mainCamera.orthographicSize, HeightNum, 0.5f);
                 if (mainCamera.orthographicSize >= HeightNum)
                 {
-                    mainCamera.orthographicSize = 7.5f;
+                    mainCamera.orthographicSize = HeightNum;
                     IsUp = false;
 
 
@@ -232,7 +232,7 @@ public class MainManager : MonoBehaviour
             int num = data.sprites[spritesNum].KinfeNum - player.center.transform.childCount;//计算出添加的数量
             for (int i = 0; i < num; i++)
             {
-                GameObject obj = Instantiate(data.LeaderKinfe, player.center.transform);
+                Instantiate(data.LeaderKinfe, player.center.transform);
             }
             for (int i = 0; i < player.center.transform.childCount; i++)
             {

@@ -109,7 +109,7 @@ public class RankingList : MonoBehaviour
         for (int i = 0; i < data.levels[levelNum].LevelLeader + 1; i++)
         {
             GameObject obj = Instantiate(rankItem, transform);
-            Text numText = obj.transform.GetChild(0).GetComponent<Text>(); ;
+            Text numText = obj.transform.GetChild(0).GetComponent<Text>();
             NumTextList.Add(numText);
             if (i == 0)
             {

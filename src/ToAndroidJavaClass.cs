@@ -51,8 +51,7 @@ public class ToAndroidJavaClass
         AndroidJavaObject jo = m_AndroidJavaClass.GetStatic<AndroidJavaObject>("currentActivity");
         if (jo != null)
         {
-            T value = jo.Call<T>(funcName, parms);
-            return value;
+            return jo.Call<T>(funcName, parms);
         }
 
         return default(T);
