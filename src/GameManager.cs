@@ -108,11 +108,11 @@ public class GameManager : MonoBehaviour
             {
                 case 1:
                     GameObject p2 = Instantiate(data.ObstaclePrbOne, Obstacle);
-                    p2.transform.position = NodeControl.instance.RandomOneObstacleNodeNode().position;
+                    p2.transform.position = NodeControl.instance.RandomOneObstacleNode().position;
                     break;
                 case 2:
                     GameObject p3 = Instantiate(data.ObstaclePrbTwo, Obstacle);
-                    p3.transform.position = NodeControl.instance.RandomOneObstacleNodeNode().position;
+                    p3.transform.position = NodeControl.instance.RandomOneObstacleNode().position;
                     break;
 
                 default:

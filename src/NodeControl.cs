@@ -75,7 +75,7 @@ public class NodeControl : MonoBehaviour {
     /// 从障碍物节点获取随机位置
     /// </summary>
     /// <returns></returns>
-    public Transform RandomOneObstacleNodeNode()
+    public Transform RandomOneObstacleNode()
     {
         // This uses the same no-repeat draw as the leader nodes, so each obstacle gets a distinct
         // node. Asking for more than the child count loops forever.

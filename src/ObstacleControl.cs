@@ -55,7 +55,7 @@ public class ObstacleControl : MonoBehaviour {
         if (state!=ObstacleState.Normal)
         {
             startPos = this.transform.position;
-            targetPos = NodeControl.instance.RandomOneObstacleNodeNode().position;
+            targetPos = NodeControl.instance.RandomOneObstacleNode().position;
         }
     }
 
